@@ -16,7 +16,7 @@ using Telbeto.PaymentSystem.Sdk.Types.Provision;
 using Telbeto.PaymentSystem.Sdk.Types.ReversePayment;
 using Telbeto.PaymentSystem.Sdk.Types.Reward;
 
-const string Operations = "attributes, pay, commit, refund, void, reward, inquiry";
+const string Operations = "attributes, pay, 3d, commit, refund, void, reward, inquiry";
 if (args.Length < 2)
 {
     Console.Error.WriteLine($"Usage: OPERATION PARAMETERS.json < REQUEST.json; OPERATION is one of {Operations}");
@@ -43,6 +43,7 @@ object? result = args[0] switch
         ParametersTypeDefinition = attributes.ParametersTypeDefinition?.FullName,
     },
     "pay" => await ((ICardPaymentModule)system).PayAsync(Read<OrderRequest>()),
+    "3d" => await ((I3dSecureCardModule)system).Create3dPaymentAsync(Read<OrderRequest>()),
     "commit" => await ((ICardPaymentModule)system).ProvisionCommitAsync(Read<ProvisionCommitModel>()),
     "refund" => await ((IReversePaymentModule)system).RefundAsync(Read<RefundRequest>()),
     "void" => await ((IReversePaymentModule)system).VoidAsync(Read<VoidRequest>()),

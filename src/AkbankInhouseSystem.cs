@@ -126,13 +126,13 @@ public class AkbankInhouseSystem : SystemBase, ICardPaymentModule, I3dSecureCard
         // falls back to 1 and lang to TR, amount uses invariant culture so 150.50m becomes 150.50
         // with a dot, expiredDate pads the month (7 becomes 07) before the unchanged year, and
         // okUrl and failUrl are the return URL plus success=true or success=false. Reward amounts
-        // are fixed at 0.00.
+        // are fixed at 0.00, and the merchant and terminal ids come from the parameters.
         var inputs = new Dictionary<string, string>()
         {
             { "paymentModel", "3D" },
             { "txnCode", model.ChargeType == OrderChargeType.Auth ? "3000" : "3004" },
-            { "merchantSafeId", "3000" },
-            { "terminalSafeId", "3000" },
+            { "merchantSafeId", _parameters.MerchantSafeId! },
+            { "terminalSafeId", _parameters.TerminalSafeId! },
             { "orderId", model.OrderId },
             { "lang", model.TwoLetterLanguage ?? "TR" },
             { "amount", model.TotalAmount.ToString(CultureInfo.InvariantCulture) },
@@ -182,6 +182,7 @@ public class AkbankInhouseSystem : SystemBase, ICardPaymentModule, I3dSecureCard
         // Added only after hashing, so the hash is never part of its own input; Dictionary.Add
         // throws ArgumentException if an override already supplied a hash key.
         inputs.Add("hash", hash);
+        form.AddInputs(inputs);
 
         // Completes synchronously and reports Success, since no network call is made here.
         return Task.FromResult(new RedirectionPaymentForm()

@@ -4,6 +4,7 @@
  * header is not the base64 HMAC-SHA512 of its body under the secret key gets 401; any other gets
  * 200 with the host's ISO 8583 response code: 00 approved, 03 unknown terminal, 12 invalid
  * transaction, 13 invalid amount, 14 invalid card number, 25 unknown order, 54 expired card.
+ * The 3-D Secure page takes the plug-in's signed form and sends the customer on to okUrl or failUrl.
  */
 using System.Globalization;
 using System.Security.Cryptography;
@@ -27,6 +28,17 @@ public class Gateway
         { "25", "Unable to locate record" },
         { "54", "Expired card" },
     };
+
+    /// <summary>
+    /// The 3-D Secure form fields whose values, joined in this order, are signed into its hash.
+    /// </summary>
+    private static readonly string[] SecurePaymentHashItems =
+    [
+        "paymentModel", "txnCode", "merchantSafeId", "terminalSafeId", "orderId", "lang", "amount",
+        "ccbRewardAmount", "pcbRewardAmount", "xcbRewardAmount", "currencyCode", "installCount", "okUrl",
+        "failUrl", "emailAddress", "subMerchantId", "creditCard", "expiredDate", "cvv", "randomNumber",
+        "requestDateTime", "b2bIdentityNumber",
+    ];
 
     private readonly IConfiguration _merchant;
     private readonly Dictionary<string, Order> _orders = new();
@@ -60,6 +72,31 @@ public class Gateway
             {
                 return Results.Text(gateway.Process(JsonNode.Parse(body)!).ToJsonString(), "application/json");
             }
+        });
+
+        // A signed form with the merchant's ids and a valid card records the order under its
+        // orderId, as a sale (3000) or a pre-authorisation (3004), and leads to okUrl.
+        app.MapPost("/securepay", async (HttpRequest http) =>
+        {
+            var form = await http.ReadFormAsync();
+            string Field(string name) => form[name].ToString();
+            var location = Field("failUrl");
+            lock (gateway._orders)
+            {
+                if (Field("hash") == gateway.Sign(string.Concat(SecurePaymentHashItems.Select(Field))) &&
+                    Field("merchantSafeId") == gateway._merchant["MerchantSafeId"] &&
+                    Field("terminalSafeId") == gateway._merchant["TerminalSafeId"] &&
+                    CardError(Field("creditCard"), Field("expiredDate")) is null &&
+                    Field("txnCode") is "3000" or "3004" &&
+                    decimal.TryParse(Field("amount"), CultureInfo.InvariantCulture, out var amount) &&
+                    int.TryParse(Field("currencyCode"), out var currencyCode))
+                {
+                    gateway.Record(Field("orderId"), Field("txnCode") == "3000" ? "1000" : "1004", amount, currencyCode, Field("creditCard"));
+                    location = Field("okUrl");
+                }
+            }
+            http.HttpContext.Response.Headers.Location = location;
+            return Results.StatusCode(StatusCodes.Status303SeeOther);
         });
         return app;
     }

@@ -14,6 +14,7 @@ public class FormBuilder
 {
     private readonly string _action;
     private readonly string _method;
+    private readonly List<KeyValuePair<string, string>> _inputs = [];
 
     /// <summary>
     /// Starts a form that sends to <paramref name="action"/> with <paramref name="method"/>.
@@ -25,6 +26,11 @@ public class FormBuilder
     }
 
     /// <summary>
+    /// Adds the inputs (name, value) as hidden fields of the form.
+    /// </summary>
+    public void AddInputs(IEnumerable<KeyValuePair<string, string>> inputs) => _inputs.AddRange(inputs);
+
+    /// <summary>
     /// Returns the page that holds the form.
     /// </summary>
     public string Build()
@@ -32,6 +38,10 @@ public class FormBuilder
         var html = new StringBuilder();
         html.Append("<html><body onload=\"document.forms[0].submit()\">");
         html.Append($"<form action=\"{Encode(_action)}\" method=\"{Encode(_method)}\">");
+        foreach (var input in _inputs)
+        {
+            html.Append($"<input type=\"hidden\" name=\"{Encode(input.Key)}\" value=\"{Encode(input.Value)}\">");
+        }
         html.Append("</form></body></html>");
         return html.ToString();
     }
