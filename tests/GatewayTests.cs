@@ -2,6 +2,9 @@
  * Tests of the server-side jobs through the plug-in as a host joins it, against the stand-in
  * gateway started on a loopback port.
  */
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Telbeto.PaymentSystem.Sdk;
@@ -144,6 +147,24 @@ public class GatewayTests(GatewayFixture fixture) : IClassFixture<GatewayFixture
         Assert.Equal("auth-hash does not match the request body", response.Error);
         Assert.Equal(PointQueryResultType.Error, (await system.RewardQueryAsync(new RewardQuery { Currency = Lira })).ResultType);
         Assert.Equal(ResultType.Error, (await system.InquiryOrderAsync(new OrderStatusQuery { OrderId = "any" })).ResultType);
+    }
+
+    [Fact]
+    public async Task ClientPostsJsonWithOrWithoutHeaders()
+    {
+        var client = new ServiceCollection().AddAkbankInhouseSystem().BuildServiceProvider().GetRequiredService<AkbankInhouseSystemClient>();
+        var host = fixture.Gateway.Urls.First() + "/api/v1/payment/virtualpos/transaction/process";
+        var req = new { TxnCode = "9999", Terminal = new { MerchantSafeId = "M1", TerminalSafeId = "T1" } };
+        var hash = Convert.ToBase64String(HMACSHA512.HashData(
+            Encoding.UTF8.GetBytes(GatewayFixture.SecretKey), Encoding.UTF8.GetBytes(JsonSerializer.Serialize(req))));
+
+        var signed = await client.ExecuteAsync(host, req, new Dictionary<string, string> { { "auth-hash", hash } });
+        var unsigned = await ((ISystemClient<object>)client).ExecuteAsync(host, req);
+
+        Assert.True(signed.IsSuccessStatusCode);
+        Assert.Contains("\"HostResponseCode\":\"12\"", signed.ResponseContent);
+        Assert.Equal(401, unsigned.StatusCode);
+        Assert.Equal("auth-hash does not match the request body", unsigned.ResponseContent);
     }
 
     [Fact]
