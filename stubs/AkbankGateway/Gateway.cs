@@ -84,8 +84,7 @@ public class Gateway
             lock (gateway._orders)
             {
                 if (Field("hash") == gateway.Sign(string.Concat(SecurePaymentHashItems.Select(Field))) &&
-                    Field("merchantSafeId") == gateway._merchant["MerchantSafeId"] &&
-                    Field("terminalSafeId") == gateway._merchant["TerminalSafeId"] &&
+                    gateway.IsMerchant(Field("merchantSafeId"), Field("terminalSafeId")) &&
                     CardError(Field("creditCard"), Field("expiredDate")) is null &&
                     Field("txnCode") is "3000" or "3004" &&
                     decimal.TryParse(Field("amount"), CultureInfo.InvariantCulture, out var amount) &&
@@ -104,11 +103,12 @@ public class Gateway
     private string Sign(string text) => Convert.ToBase64String(HMACSHA512.HashData(
         Encoding.UTF8.GetBytes(_merchant["SecretKey"] ?? string.Empty), Encoding.UTF8.GetBytes(text)));
 
+    private bool IsMerchant(string? merchantSafeId, string? terminalSafeId) =>
+        merchantSafeId == _merchant["MerchantSafeId"] && terminalSafeId == _merchant["TerminalSafeId"];
+
     private JsonObject Process(JsonNode req)
     {
-        var terminal = req["Terminal"];
-        if ((string?)terminal?["MerchantSafeId"] != _merchant["MerchantSafeId"] ||
-            (string?)terminal?["TerminalSafeId"] != _merchant["TerminalSafeId"])
+        if (!IsMerchant((string?)req["Terminal"]?["MerchantSafeId"], (string?)req["Terminal"]?["TerminalSafeId"]))
         {
             return Reply("03");
         }
