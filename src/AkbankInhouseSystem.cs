@@ -513,7 +513,7 @@ public class AkbankInhouseSystem : SystemBase, ICardPaymentModule, I3dSecureCard
         var req = new AkbankTransactionInquiryRequest()
         {
             Version = _parameters.Version,
-            TxnCode = "1002",
+            TxnCode = "1010",
             RequestDateTime = DateTime.Now.ToString(DATETIME_FORMAT),
             RandomNumber = RandomString.MakeUrlFriendly(RandomString.Create(32)),
             Terminal = new AkbankTerminalModel { MerchantSafeId = _parameters.MerchantSafeId, TerminalSafeId = _parameters.TerminalSafeId },

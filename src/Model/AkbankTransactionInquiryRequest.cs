@@ -1,5 +1,5 @@
 /*
- * Order status inquiry request body (txnCode 1002), naming only the order.
+ * Order status inquiry request body (txnCode 1010), naming only the order.
  */
 namespace Telbeto.PaymentSystem.Akbank.Model;
 

@@ -153,7 +153,7 @@ public class Gateway
                     : order.Has("1003") ? Reply("12")
                     : order.Sum("1002") + amount > order.Sum("1000") + order.Sum("1005") ? Reply("13")
                     : order.Add("1002", amount);
-            case "1002":
+            case "1010":
             {
                 if (order is null)
                 {
