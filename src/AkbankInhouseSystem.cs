@@ -194,11 +194,12 @@ public class AkbankInhouseSystem : SystemBase, ICardPaymentModule, I3dSecureCard
 
     /// <summary>
     /// Produces the auth-hash header for server-side calls: the request object is serialized with
-    /// JsonOptions.Default, signed with HMAC-SHA512 under the secret key and base64-encoded.
+    /// JsonSerializerOptions.Default, signed with HMAC-SHA512 under the secret key and
+    /// base64-encoded.
     /// </summary>
     private Dictionary<string, string> CreateAdditionalHeaders(object req)
     {
-        var requestData = JsonSerializer.Serialize(req, JsonOptions.Default);
+        var requestData = JsonSerializer.Serialize(req, JsonSerializerOptions.Default);
         var hash = Hash.HMACSHA512(requestData, _parameters.SecretKey)
             .ToBase64();
 

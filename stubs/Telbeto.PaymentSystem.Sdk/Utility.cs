@@ -1,9 +1,8 @@
 /*
  * Stand-in for the payment SDK's utilities, which no registry serves: the self-submitting HTML
- * form of a redirection payment, the shared JSON options and query-string building.
+ * form of a redirection payment and query-string building.
  */
 using System.Text;
-using System.Text.Json;
 
 namespace Telbeto.PaymentSystem.Sdk.Utility;
 
@@ -47,17 +46,6 @@ public class FormBuilder
     }
 
     private static string Encode(string text) => System.Net.WebUtility.HtmlEncode(text);
-}
-
-/// <summary>
-/// JSON options shared by the SDK.
-/// </summary>
-public static class JsonOptions
-{
-    /// <summary>
-    /// Serializes exactly as JsonSerializer's defaults do.
-    /// </summary>
-    public static JsonSerializerOptions Default { get; } = JsonSerializerOptions.Default;
 }
 
 /// <summary>
