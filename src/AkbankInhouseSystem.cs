@@ -9,7 +9,6 @@
  */
 using System.Globalization;
 using System.Text.Json;
-using System.Xml.Serialization;
 using Telbeto.PaymentSystem.Akbank.Model;
 using Telbeto.PaymentSystem.Sdk;
 using Microsoft.Extensions.Logging;
